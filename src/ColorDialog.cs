@@ -294,6 +294,11 @@ namespace FTouchSL
 
         private void colorHue1_ValueChanged(object sender, System.EventArgs e)
         {
+            // Like the spinners, reacts only to the user's own picks: UpdateColorFromRGB moves
+            // this control too, and recomputing from the HSL spinners then would lose the colour.
+            if (!colorHue1.Focused)
+                return;
+
             // Copies the picked hue and saturation into the spinners first, because
             // UpdateColorFromHSL reads its inputs from the spinners, not from this control.
             nudH.Value = colorHue1.Hue;

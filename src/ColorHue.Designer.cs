@@ -34,6 +34,7 @@ namespace FTouchSL
       this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ColorHue_MouseMove);
       this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ColorHue_MouseDown);
       this.Resize += new System.EventHandler(this.ColorHue_Resize);
+      this.Size = new System.Drawing.Size(179, 159);
       this.ResumeLayout(false);
 
     }

@@ -63,6 +63,7 @@ namespace FTouchSL
             this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ColorLightness_MouseMove);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ColorLightness_MouseDown);
             this.Resize += new System.EventHandler(this.ColorLightness_Resize);
+            this.Size = new System.Drawing.Size(48, 158);
             this.ResumeLayout(false);
 
 		}

@@ -843,7 +843,7 @@ namespace FTouchSL
                 {
                     StreamWriter sw = new StreamWriter(sfdExportSettings.FileName);
 
-                    FileVersionInfo fileVersionInfo =  FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), "FTouchSL.exe"));
+                    System.Diagnostics.FileVersionInfo fileVersionInfo =  System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), "FTouchSL.exe"));
                     DeviceID deviceID = new DeviceID(@"FTouchFloSL");
                     
                     sw.WriteLine("Install path: {0}", Microsoft.Win32.Registry.GetValue(keyGeneralConfig, "InstallPath", "\\Program Files\\FTouchSL"));
