@@ -1,4 +1,6 @@
+using System;
 using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
@@ -21,6 +23,54 @@ namespace FTouchSL.Tests
         public static object Call(object owner, string name, params object[] args)
         {
             return owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
+        }
+
+        /// <summary>
+        /// Runs the action and answers the first message box it shows with the given button;
+        /// returns the box's text, or null when it showed none.
+        /// </summary>
+        public static string AnswerMessageBox(Action action, DialogResult answer = DialogResult.OK)
+        {
+            string text = null;
+            WhenShown("MessageBoxForm", form =>
+            {
+                text = Field<string>(form, "msgbox_text");
+                form.DialogResult = answer;
+            }, action);
+            return text;
+        }
+
+        /// <summary>
+        /// Runs the action; the first form of the named type that it opens is handed to handle,
+        /// which closes it (by DialogResult, say). Returns whether such a form opened.
+        /// </summary>
+        public static bool WhenShown(string typeName, Action<Form> handle, Action action)
+        {
+            bool shown = false;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name == typeName && form.Visible)
+                    {
+                        timer.Stop();
+                        shown = true;
+                        handle(form);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return shown;
         }
 
         public static void ClearRegistry()
