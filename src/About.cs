@@ -164,9 +164,9 @@ namespace FTouchSL
 			//
 			InitializeComponent();
 
-			// CodeBase is the path of this assembly; its folder is combined with the executable
+			// Location is the path of this assembly; its folder is combined with the executable
 			// name to read that file's version.
-			FileVersionInfo version = FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase),
+			FileVersionInfo version = FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),
                 "FTouchSL.exe"));
 
 			lblVersion.Text = lblVersion.Text + version.ProductMajorPart + "." + version.ProductMinorPart

@@ -425,7 +425,7 @@ namespace FTouchSL
 					cboPlugin.Items.Clear();
 					plugins = new Dictionary<string, string>();
 					StringBuilder pluginName = new StringBuilder(256);
-					foreach (string pluginPath in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), "Plugins"), "*.dll")) 
+					foreach (string pluginPath in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Plugins"), "*.dll")) 
 					{
 						if (LoadPlugin(pluginPath))
 						{

@@ -16,7 +16,7 @@ namespace FTouchSL
 
             try
             {
-                sw = File.AppendText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase),
+                sw = File.AppendText(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
                     "ErrorLog.txt"));
                 sw.WriteLine(DateTime.Now + " : " + ex.Message);
                 sw.WriteLine(ex.StackTrace);

@@ -727,7 +727,7 @@ namespace FTouchSL
         private void FTouchSLSettings_Closing(object sender, CancelEventArgs e)
         {
             string strShortcut = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "FTouchSL.lnk");
-            string strApplication = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), "FTouchSL.exe");
+            string strApplication = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "FTouchSL.exe");
 
             if (System.Convert.ToBoolean(stnFTouchSL.Value))
             {
@@ -807,7 +807,7 @@ namespace FTouchSL
         /// </summary>
         private void mnuQuickStart_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase)
+            System.Diagnostics.Process.Start(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)
                 , "FTouchSLQuickStart.exe"),
                                               String.Empty);
         }
@@ -843,7 +843,7 @@ namespace FTouchSL
                 {
                     StreamWriter sw = new StreamWriter(sfdExportSettings.FileName);
 
-                    System.Diagnostics.FileVersionInfo fileVersionInfo =  System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase), "FTouchSL.exe"));
+                    System.Diagnostics.FileVersionInfo fileVersionInfo =  System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "FTouchSL.exe"));
                     DeviceID deviceID = new DeviceID(@"FTouchFloSL");
                     
                     sw.WriteLine("Install path: {0}", Microsoft.Win32.Registry.GetValue(keyGeneralConfig, "InstallPath", "\\Program Files\\FTouchSL"));

@@ -295,6 +295,10 @@ namespace FTouchSL
       // with a null key name saving does nothing, just as the constructor skips the read.
       if ( keyName != null ) {
 	Registry.SetValue(keyName, valueName, value, valueKind);
+	// Mono writes a changed key out only seconds later; closing a handle to it writes it now,
+	// so FTouchSL.exe reads the saved value when it is told of the change.
+	using ( Registry.LocalMachine.OpenSubKey(keyName.Substring(keyName.IndexOf('\\') + 1)) ) {
+	}
       }
     }
 

@@ -17,7 +17,10 @@ namespace FTouchSL.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+                type = type.BaseType;
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public static object Call(object owner, string name, params object[] args)
@@ -71,6 +74,18 @@ namespace FTouchSL.Tests
                 timer.Dispose();
             }
             return shown;
+        }
+
+        /// <summary>
+        /// Runs the action and answers the file dialog it opens with the path.
+        /// </summary>
+        public static bool ChooseFile(FileDialog dialog, string path, Action action)
+        {
+            return WhenShown("DialogForm", form =>
+            {
+                Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Field<Button>(dialog, "openSaveButton").PerformClick();
+            }, action);
         }
 
         public static void ClearRegistry()
