@@ -402,7 +402,8 @@ namespace FTouchSL
 					pnlLaunchApplication.Show();
 					cboApplicationPath.Items.Clear();
 					shortcuts = new Dictionary<string,string>();
-					ListShortcuts(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu));
+					if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu)))
+						ListShortcuts(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu));
 					List<string> paths = new List<string>(shortcuts.Keys);
 					paths.Sort();
 					foreach (string path in paths)

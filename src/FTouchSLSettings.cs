@@ -596,6 +596,7 @@ namespace FTouchSL
             this.nudVibrationDuration.Minimum = new decimal(new int[] { 10, 0, 0, 0 });
             this.nudVibrationDuration.Name = "nudVibrationDuration";
             this.nudVibrationDuration.Value = new decimal(new int[] { 10, 0, 0, 0 });
+            this.nudVibrationDuration.ValueChanged += new EventHandler(this.nudVibrationDuration_ValueChanged);
             // 
             // lblVibrationDuration
             // 
@@ -799,6 +800,8 @@ namespace FTouchSL
         /// </summary>
         private void mnuCancel_Click(object sender, EventArgs e)
         {
+            // Application.Exit raises Closing here, whose handler would save everything.
+            this.Closing -= new CancelEventHandler(this.FTouchSLSettings_Closing);
             Application.Exit();
         }
 
@@ -2285,7 +2288,7 @@ namespace FTouchSL
                 sw.WriteLine("{0}\t{1}\t{2}\t{3}",
                     stnNode.KeyName,
                     stnNode.ValueName,
-                    stnNode.Value,
+                    stnNode.Type == ValueType.String ? stnNode.Value : System.Convert.ToInt32(stnNode.Value),
                     stnNode.Type == ValueType.String ? "SZ" : "DW");
 
             foreach (SettingTreeNode node in stnNode.Nodes)
@@ -2391,6 +2394,7 @@ namespace FTouchSL
                 case ValueType.KeyCode:
                     nudNumericValue.Value = System.Convert.ToUInt32(stnNode.Value);
                     nudNumericValue.Increment = 1;
+                    lblUnit.Text = String.Empty;
                     pnlNumericValue.Show();
                     break;
 

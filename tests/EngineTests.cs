@@ -286,14 +286,13 @@ namespace FTouchSL.Tests
             using (FTouchSLSettings settings = new FTouchSLSettings())
             {
                 settings.Show();
-                SaveFileDialog dialog = Helpers.Field<SaveFileDialog>(settings, "sfdExportSettings");
-                Assert.True(Helpers.ChooseFile(dialog, file, () => Helpers.Call(settings, "mnuExportSettings_Click", null, EventArgs.Empty)));
+                Assert.True(Helpers.ChooseFile(file, () => Helpers.Call(settings, "mnuExportSettings_Click", null, EventArgs.Empty)));
                 string[] lines = File.ReadAllLines(file);
                 Assert.Equal("Product version: 1.0.0.0", lines[1]);
                 Assert.Equal("Device ID: " + new DeviceID("FTouchFloSL").GetDeviceID(), lines[2]);
 
                 Assert.Equal("The settings could not be exported.", Helpers.AnswerMessageBox(() =>
-                    Helpers.ChooseFile(dialog, Path.Combine(workFolder, "missing", "export.fsf"),
+                    Helpers.ChooseFile(Path.Combine(workFolder, "missing", "export.fsf"),
                         () => Helpers.Call(settings, "mnuExportSettings_Click", null, EventArgs.Empty))));
                 Assert.Contains("Could not find a part of the path", File.ReadAllText(log));
             }

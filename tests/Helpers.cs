@@ -79,10 +79,11 @@ namespace FTouchSL.Tests
         /// <summary>
         /// Runs the action and answers the file dialog it opens with the path.
         /// </summary>
-        public static bool ChooseFile(FileDialog dialog, string path, Action action)
+        public static bool ChooseFile(string path, Action action)
         {
             return WhenShown("DialogForm", form =>
             {
+                FileDialog dialog = Field<FileDialog>(form, "owner");
                 Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
                 Field<Button>(dialog, "openSaveButton").PerformClick();
             }, action);
