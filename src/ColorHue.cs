@@ -100,7 +100,8 @@ namespace FTouchSL
 
      void ColorHue_MouseMove(object sender, MouseEventArgs e)
      {
-       if ( e.X >= 5 && e.X < this.Width - 5 && 
+       // a touch screen reports moves only while touched, a mouse also while it hovers.
+       if ( e.Button != MouseButtons.None && e.X >= 5 && e.X < this.Width - 5 && 
 	    e.Y >= 5 && e.Y < this.Height - 5 ) {
 	 this.hue = 360 * (e.X - 5) / this.colorHue.Width;
 	 this.saturation = 100 - 100 * (e.Y - 5) / this.colorHue.Height;

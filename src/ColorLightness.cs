@@ -172,7 +172,8 @@ namespace FTouchSL
 
         private void ColorLightness_MouseMove(object sender, MouseEventArgs e)
         {
-            if (e.Y >= 5 && e.Y < this.Height)
+            // A touch screen reports moves only while touched, a mouse also while it hovers.
+            if (e.Button != MouseButtons.None && e.Y >= 5 && e.Y < this.Height)
             {
                 this.lightness = 100 - 100 * (e.Y - 5) / this.colorLightness.Height;
                 this.OnValueChanged();

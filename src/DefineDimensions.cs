@@ -36,6 +36,9 @@ namespace FTouchSL
             this.Name = "DefineDimensions";
             this.Text = "Define dimensions";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            // Without a window manager Maximized does nothing here: cover the screen directly.
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            this.Bounds = Screen.PrimaryScreen.Bounds;
 
             this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.DefineDimensions_MouseUp);
             this.Closed += new System.EventHandler(this.DefineDimensions_Closed);
@@ -192,7 +195,9 @@ namespace FTouchSL
 
         private void DefineDimensions_MouseMove(object sender, MouseEventArgs e)
         {
-            this.CalculateDimensions(e.X, e.Y);
+            // A touch screen reports moves only while touched, a mouse also while it hovers.
+            if (e.Button != MouseButtons.None)
+                this.CalculateDimensions(e.X, e.Y);
         }
 
         private void DefineDimensions_MouseDown(object sender, MouseEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -137,6 +138,37 @@ namespace FTouchSL.Tests
                 Assert.Equal(250, key.GetValue("Timeout"));
                 Assert.Null(key.GetValue("GestureTimeout"));
             }
+        }
+
+        static void Drag(Form form, MouseButtons button, params Point[] points)
+        {
+            Helpers.Call(form, "OnMouseDown", new MouseEventArgs(button, 1, points[0].X, points[0].Y, 0));
+            foreach (Point point in points)
+                Helpers.Call(form, "OnMouseMove", new MouseEventArgs(button, 0, point.X, point.Y, 0));
+            Helpers.Call(form, "OnMouseUp", new MouseEventArgs(button, 1, points[points.Length - 1].X, points[points.Length - 1].Y, 0));
+        }
+
+        [Fact]
+        public void DimensionsFollowDragAndKeys()
+        {
+            SettingTreeNode launchZone = Select(Helpers.Field<SettingTreeNode>(settings, "stnGestures"), null);
+            Assert.True(Helpers.WhenShown("DefineDimensions", form =>
+            {
+                Drag(form, MouseButtons.Left, new Point(3, 200), new Point(50, 200), new Point(70, 210));
+                Drag(form, MouseButtons.Left, new Point(100, 2), new Point(100, 55));
+                Helpers.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 0));
+                Helpers.Call(form, "OnKeyUp", new KeyEventArgs(Keys.F1));
+            }, () => Helpers.Call(settings, "btnDefineDimensions_Click", null, EventArgs.Empty)));
+            Assert.Equal(new[] { "Left width: 70 pixels", "Right width: 40 pixels", "Top height: 55 pixels", "Bottom height: 40 pixels" },
+                launchZone.Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+            SettingTreeNode corners = Select(Helpers.Field<SettingTreeNode>(settings, "stnActiveCorners"), null);
+            Assert.True(Helpers.WhenShown("DefineDimensions", form =>
+            {
+                Drag(form, MouseButtons.Left, new Point(form.Width - 30, form.Height - 20));
+                Helpers.Call(form, "OnKeyUp", new KeyEventArgs(Keys.Right));
+            }, () => Helpers.Call(settings, "btnDefineDimensions_Click", null, EventArgs.Empty)));
+            Assert.Equal("Width: 40 pixels", corners.Nodes[0].Text);
         }
     }
 }
