@@ -297,5 +297,23 @@ namespace FTouchSL.Tests
                 Assert.Contains("Could not find a part of the path", File.ReadAllText(log));
             }
         }
+
+        [Fact]
+        public void DoneAndUninstallAskAboutNativeScrolling()
+        {
+            const string oem = @"HKEY_LOCAL_MACHINE\Software\OEM\TFLOSettings";
+            Registry.SetValue(oem, "EnableScroll", 1, RegistryValueKind.DWord);
+            using (FTouchSLSettings settings = new FTouchSLSettings())
+            {
+                settings.Show();
+                Assert.Equal("Disable native scrolling", Caption(settings, "Disable native scrolling"));
+                Assert.StartsWith("Native scrolling is still enabled", Helpers.AnswerMessageBox(settings.Close, DialogResult.Yes));
+            }
+            Assert.Equal(0, Registry.GetValue(oem, "EnableScroll", null));
+
+            Assert.Equal("Native scrolling is disabled. Do you want to enable it?",
+                Helpers.AnswerMessageBox(() => RunProgram("/uninstall"), DialogResult.Yes));
+            Assert.Equal(1, Registry.GetValue(oem, "EnableScroll", null));
+        }
     }
 }

@@ -89,6 +89,19 @@ namespace FTouchSL.Tests
             }, action);
         }
 
+        /// <summary>
+        /// Runs the action, which pops the menu up over the form, and closes the menu once it is
+        /// shown. (The menu's loop here runs no Windows Forms timers, but invoked calls.)
+        /// </summary>
+        public static void PopUp(Form form, ContextMenu menu, Action action)
+        {
+            using (new System.Threading.Timer(state => form.BeginInvoke((MethodInvoker)(() => Call(menu, "Hide"))),
+                null, 50, System.Threading.Timeout.Infinite))
+            {
+                action();
+            }
+        }
+
         public static void ClearRegistry()
         {
             using (RegistryKey software = Registry.LocalMachine.CreateSubKey("Software"))

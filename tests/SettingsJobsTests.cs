@@ -170,5 +170,143 @@ namespace FTouchSL.Tests
             }, () => Helpers.Call(settings, "btnDefineDimensions_Click", null, EventArgs.Empty)));
             Assert.Equal("Width: 40 pixels", corners.Nodes[0].Text);
         }
+
+        [Fact]
+        public void ExceptionActionsAddDeleteRemoveAndRestore()
+        {
+            string key = @"HKEY_LOCAL_MACHINE\Software\FTouchSL\AppConfig\calc.exe";
+            Registry.SetValue(key, "DisableScrolling", 0, RegistryValueKind.DWord);
+            Registry.SetValue(key, "RightLeftAction", 0, RegistryValueKind.DWord);
+            settings.Dispose();
+            using (FTouchSLSettings form = new FTouchSLSettings())
+            {
+                form.Show();
+                TreeView tree = Helpers.Field<TreeView>(form, "tvwSettings");
+                SettingTreeNode exception = Helpers.Field<SettingTreeNode>(form, "stnExceptions").Nodes.Cast<SettingTreeNode>().Single();
+                tree.SelectedNode = exception;
+                MenuItem gestures = Helpers.Field<MenuItem>(form, "mnuGestures");
+                ContextMenu actions = Helpers.Field<ContextMenu>(form, "mnuActions");
+
+                Helpers.PopUp(form, actions, () => Helpers.Call(form, "btnAddAction_Click", null, EventArgs.Empty));
+                string[] offered = gestures.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
+                Assert.Equal(7, offered.Length);
+                Assert.DoesNotContain("Left slide", offered);
+                Assert.True(Helpers.WhenShown("DefineAction", dialog =>
+                {
+                    ((DefineAction)dialog).ActionType = ActionType.SendKey;
+                    ((DefineAction)dialog).KeyCode = 13;
+                    Helpers.Field<MenuItem>(dialog, "mnuOK").PerformClick();
+                }, () => gestures.MenuItems.Cast<MenuItem>().First(m => m.Text == "Up slide").PerformClick()));
+                Assert.Equal(new[] { "Left slide: No action", "Up slide: Send key" },
+                    exception.Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                tree.SelectedNode = exception;
+                Helpers.PopUp(form, actions, () => Helpers.Call(form, "btnDeleteAction_Click", null, EventArgs.Empty));
+                Assert.Equal(new[] { "Left slide", "Up slide" }, gestures.MenuItems.Cast<MenuItem>().Select(m => m.Text));
+                gestures.MenuItems[0].PerformClick();
+                Assert.Null(Registry.GetValue(key, "RightLeftAction", null));
+                Assert.Equal(new[] { "Up slide: Send key" }, exception.Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                SettingTreeNode scrolling = (SettingTreeNode)exception.Nodes[1];
+                tree.SelectedNode = scrolling;
+                Helpers.Call(form, "mnuContext_Popup", null, EventArgs.Empty);
+                Assert.True(Helpers.Field<MenuItem>(form, "mnuRestoreDefault").Enabled);
+                Helpers.Field<MenuItem>(form, "mnuRestoreDefault").PerformClick();
+                Assert.False(Convert.ToBoolean(scrolling.Value));
+
+                tree.SelectedNode = exception;
+                Assert.Equal("Do you want to remove this exception and all its settings?", Helpers.AnswerMessageBox(
+                    () => Helpers.Call(form, "btnRemoveAppSettings_Click", null, EventArgs.Empty), DialogResult.Yes));
+                Assert.Null(Registry.LocalMachine.OpenSubKey(@"Software\FTouchSL\AppConfig\calc.exe"));
+                Assert.Empty(Helpers.Field<SettingTreeNode>(form, "stnExceptions").Nodes);
+
+                tree.SelectedNode = Helpers.Field<SettingTreeNode>(form, "stnScrolling");
+                Helpers.Call(form, "mnuContext_Popup", null, EventArgs.Empty);
+                Assert.False(Helpers.Field<MenuItem>(form, "mnuRestoreDefault").Enabled);
+            }
+        }
+
+        static SettingTreeNode Child(TreeNode parent, string valueName)
+        {
+            return parent.Nodes.Cast<SettingTreeNode>().First(n => n.ValueName == valueName);
+        }
+
+        [Fact]
+        public void EditorsChangeValueCaptionAndIcon()
+        {
+            Registry.SetValue(Helpers.Key, "UpDownAction", 2, RegistryValueKind.DWord);
+            Registry.SetValue(Helpers.Key, "DownUpAction", 1, RegistryValueKind.DWord);
+            settings.Dispose();
+            using (FTouchSLSettings form = new FTouchSLSettings())
+            {
+                form.Show();
+                TreeView tree = Helpers.Field<TreeView>(form, "tvwSettings");
+                SettingTreeNode root = Helpers.Field<SettingTreeNode>(form, "stnFTouchSL");
+                SettingTreeNode gestures = Helpers.Field<SettingTreeNode>(form, "stnGestures");
+                NumericUpDown number = Helpers.Field<NumericUpDown>(form, "nudNumericValue");
+                Label unit = Helpers.Field<Label>(form, "lblUnit");
+
+                SettingTreeNode node = (SettingTreeNode)(tree.SelectedNode = Child(root, "EnableVisualNotification"));
+                Helpers.Field<RadioButton>(form, "radTrueValue").Checked = true;
+                Assert.Equal(1, node.ImageIndex);
+
+                node = (SettingTreeNode)(tree.SelectedNode = Child(root, "Timeout"));
+                number.Value = 250;
+                Assert.Equal("Timeout: 250 ms", node.Text);
+                Assert.Equal("ms", unit.Text);
+
+                node = (SettingTreeNode)(tree.SelectedNode = gestures.Nodes[1].Nodes[0]);
+                number.Value = 30;
+                Assert.Equal("Left width: 30 pixels", node.Text);
+
+                SettingTreeNode sendKey = Child(gestures, "UpDownAction");
+                node = (SettingTreeNode)(tree.SelectedNode = sendKey.Nodes[0]);
+                Assert.Equal("", unit.Text);
+                number.Value = 66;
+                Assert.Equal("Key code: 66", node.Text);
+                node = (SettingTreeNode)(tree.SelectedNode = sendKey.Nodes[1]);
+                Helpers.Call(Helpers.Field<CheckBox>(form, "chkShift"), "OnClick", EventArgs.Empty);
+                Helpers.Call(Helpers.Field<CheckBox>(form, "chkAlt"), "OnClick", EventArgs.Empty);
+                Assert.Equal("Key modifiers: Shift Alt ", node.Text);
+
+                node = (SettingTreeNode)(tree.SelectedNode = Child(Helpers.Field<SettingTreeNode>(form, "stnScrolling"), "KineticScrollingSensitivity"));
+                Helpers.Field<TrackBar>(form, "tkbRange").Value = 8;
+                Assert.Equal("Kinetic scrolling sensitivity: 8", node.Text);
+
+                node = (SettingTreeNode)(tree.SelectedNode = Child(gestures, "DownUpAction").Nodes[0]);
+                Helpers.Field<TextBox>(form, "txtStringValue").Text = "/bin/ls";
+                Assert.Equal("Application path: /bin/ls", node.Text);
+            }
+        }
+
+        [Fact]
+        public void ColorSoundAndVibrationEditorsWorkWhenOpened()
+        {
+            TreeView tree = Helpers.Field<TreeView>(settings, "tvwSettings");
+            SettingTreeNode root = Helpers.Field<SettingTreeNode>(settings, "stnFTouchSL");
+            SettingTreeNode vibration = new SettingTreeNode("Vibration", ValueType.Vibration, 0, null, null, 1, 1);
+            SettingTreeNode sound = new SettingTreeNode("Sound file", ValueType.Sound, "", null, null, 1, 1);
+            SettingTreeNode color = new SettingTreeNode("Color", ValueType.Color, 0x64FF64, null, null, 1, 1);
+            root.Nodes.AddRange(new TreeNode[] { vibration, sound, color });
+
+            tree.SelectedNode = vibration;
+            Helpers.Call(Helpers.Field<CheckBox>(settings, "chkEnableVibration"), "OnClick", EventArgs.Empty);
+            Helpers.Field<NumericUpDown>(settings, "nudVibrationDuration").Value = 200;
+            Assert.Equal("Vibration: 200 ms", vibration.Text);
+
+            tree.SelectedNode = sound;
+            Helpers.Call(Helpers.Field<CheckBox>(settings, "chkEnableSound"), "OnClick", EventArgs.Empty);
+            Helpers.Field<TextBox>(settings, "txtSoundFile").Text = "alert.wav";
+            Assert.Equal("Sound file: alert.wav", sound.Text);
+
+            tree.SelectedNode = color;
+            Assert.True(Helpers.WhenShown("ColorDialog", dialog =>
+            {
+                Helpers.Field<NumericUpDown>(dialog, "nudB").Value = 0;
+                Helpers.Call(dialog, "UpdateColorFromRGB");
+                Helpers.Field<MenuItem>(dialog, "mnuOK").PerformClick();
+            }, () => Helpers.Call(settings, "btnSelectColor_Click", null, EventArgs.Empty)));
+            Assert.Equal("Color: 64FF00", color.Text);
+        }
     }
 }
