@@ -29,6 +29,7 @@
 #include <sys/syscall.h>
 #include <time.h>
 #include <unistd.h>
+#include "proc.h"
 #include <X11/Xlib.h>
 #include <X11/Xatom.h>
 #include <X11/extensions/XRes.h>
@@ -473,20 +474,6 @@ static void sha1_final(struct sha1 *s, unsigned char digest[20])
         digest[i] = (unsigned char)(s->h[i / 4] >> (24 - 8 * (i % 4)));
 }
 
-/* Reads up to size-1 bytes of a file into buf, NUL-terminated; returns the count or -1. */
-static ssize_t read_file(const char *path, char *buf, size_t size)
-{
-    ssize_t n, total = 0;
-    int fd = open(path, O_RDONLY | O_CLOEXEC);
-    if (fd < 0)
-        return -1;
-    while ((size_t)total < size - 1 && (n = read(fd, buf + total, size - 1 - total)) > 0)
-        total += n;
-    close(fd);
-    buf[total] = 0;
-    return total;
-}
-
 /* SHA-1 of this machine's identity followed by the application data. */
 int GetDeviceUniqueID(const unsigned char *appdata, int cbAppData, int version,
                       unsigned char *out, uint32_t *pcbOut)
@@ -557,39 +544,19 @@ BOOL TerminateProcess(void *value, uint32_t exitCode)
 /* The program file of process pid: for mono, the .exe it runs, else its executable. */
 static int program_file(pid_t pid, char *path, size_t size)
 {
-    char proc[64], comm[64], exe[PATH_MAX], args[65536];
-    ssize_t n, len;
-    const char *base;
+    char proc[64], exe[PATH_MAX], args[65536];
+    const char *program = mono_program((int)pid, args, sizeof args);
+    ssize_t n;
 
-    snprintf(proc, sizeof proc, "/proc/%d/exe", (int)pid);
+    snprintf(proc, sizeof proc, program ? "/proc/%d/cwd" : "/proc/%d/exe", (int)pid);
+    if (program && program[0] == '/')
+        return snprintf(path, size, "%s", program) < (int)size ? 0 : -1;
     n = readlink(proc, exe, sizeof exe - 1);
-    exe[n > 0 ? n : 0] = 0;
-    base = strrchr(exe, '/') ? strrchr(exe, '/') + 1 : exe;
-    snprintf(proc, sizeof proc, "/proc/%d/comm", (int)pid);
-    if (read_file(proc, comm, sizeof comm) < 0)
-        comm[0] = 0;
-    comm[strcspn(comm, "\n")] = 0;
-
-    if (strcmp(comm, "mono-sgen") == 0 || strcmp(comm, "mono") == 0 ||
-        strncmp(base, "mono", 4) == 0) {
-        snprintf(proc, sizeof proc, "/proc/%d/cmdline", (int)pid);
-        len = read_file(proc, args, sizeof args);
-        for (char *a = args + strlen(args) + 1; len > 0 && a < args + len; a += strlen(a) + 1) {
-            size_t l = strlen(a);
-            if (l > 4 && strcasecmp(a + l - 4, ".exe") == 0) {
-                if (a[0] == '/')
-                    return snprintf(path, size, "%s", a) < (int)size ? 0 : -1;
-                snprintf(proc, sizeof proc, "/proc/%d/cwd", (int)pid);
-                n = readlink(proc, exe, sizeof exe - 1);
-                if (n <= 0)
-                    return -1;
-                exe[n] = 0;
-                return snprintf(path, size, "%s/%s", exe, a) < (int)size ? 0 : -1;
-            }
-        }
-    }
-    if (exe[0] == 0)
+    if (n <= 0)
         return -1;
+    exe[n] = 0;
+    if (program)
+        return snprintf(path, size, "%s/%s", exe, program) < (int)size ? 0 : -1;
     return snprintf(path, size, "%s", exe) < (int)size ? 0 : -1;
 }
 

@@ -17,6 +17,7 @@
 #include <string.h>
 #include <strings.h>
 #include <unistd.h>
+#include "proc.h"
 
 typedef int BOOL;
 
@@ -51,48 +52,21 @@ struct snapshot {
 static struct snapshot snapshots[MAX_SNAPSHOTS];
 static pthread_mutex_t snapshots_lock = PTHREAD_MUTEX_INITIALIZER;
 
-static ssize_t read_file(const char *path, char *buf, size_t size)
-{
-    ssize_t n, total = 0;
-    int fd = open(path, O_RDONLY | O_CLOEXEC);
-    if (fd < 0)
-        return -1;
-    while ((size_t)total < size - 1 && (n = read(fd, buf + total, size - 1 - total)) > 0)
-        total += n;
-    close(fd);
-    buf[total] = 0;
-    return total;
-}
-
 /* The phone's name for process pid; 0 on success. */
 static int process_name(const char *pid, char *name, size_t size)
 {
-    char path[300], comm[64], exe[PATH_MAX], args[65536];
-    const char *base;
-    ssize_t n, len;
+    char path[300], comm[64], args[65536];
+    const char *program;
 
     snprintf(path, sizeof path, "/proc/%s/comm", pid);
     if (read_file(path, comm, sizeof comm) <= 0)
         return -1;
     comm[strcspn(comm, "\n")] = 0;
-    snprintf(path, sizeof path, "/proc/%s/exe", pid);
-    n = readlink(path, exe, sizeof exe - 1);
-    exe[n > 0 ? n : 0] = 0;
-    base = strrchr(exe, '/') ? strrchr(exe, '/') + 1 : exe;
-
-    if (strcmp(comm, "mono-sgen") == 0 || strcmp(comm, "mono") == 0 ||
-        strncmp(base, "mono", 4) == 0) {
-        snprintf(path, sizeof path, "/proc/%s/cmdline", pid);
-        len = read_file(path, args, sizeof args);
-        for (char *a = args + strlen(args) + 1; len > 0 && a < args + len; a += strlen(a) + 1) {
-            size_t l = strlen(a);
-            if (l > 4 && strcasecmp(a + l - 4, ".exe") == 0) {
-                snprintf(name, size, "%s", strrchr(a, '/') ? strrchr(a, '/') + 1 : a);
-                return 0;
-            }
-        }
-    }
-    snprintf(name, size, "%s", comm);
+    program = mono_program(atoi(pid), args, sizeof args);
+    if (program)
+        snprintf(name, size, "%s", strrchr(program, '/') ? strrchr(program, '/') + 1 : program);
+    else
+        snprintf(name, size, "%s", comm);
     return 0;
 }
 

@@ -31,7 +31,7 @@ namespace FTouchSL.Tests
 
         SettingTreeNode Select(SettingTreeNode parent, string valueName)
         {
-            SettingTreeNode node = parent.Nodes.Cast<SettingTreeNode>().First(n => n.ValueName == valueName);
+            SettingTreeNode node = Child(parent, valueName);
             Helpers.Field<TreeView>(settings, "tvwSettings").SelectedNode = node;
             return node;
         }
@@ -97,7 +97,7 @@ namespace FTouchSL.Tests
             Menu("mnuImportSettings_Click", file);
 
             SettingTreeNode stnFTouchSL = Helpers.Field<SettingTreeNode>(settings, "stnFTouchSL");
-            Assert.Equal(1, stnFTouchSL.Nodes.Cast<SettingTreeNode>().First(n => n.ValueName == "EnableVisualNotification").Value);
+            Assert.Equal(1, Child(stnFTouchSL, "EnableVisualNotification").Value);
             downSlide = Gesture("UpDownAction");
             Assert.Equal("Down slide: Send key", downSlide.Text);
             Assert.Equal("Key code: 65", downSlide.Nodes[0].Text);
@@ -119,7 +119,7 @@ namespace FTouchSL.Tests
                     {
                         changed.Shown += delegate
                         {
-                            Helpers.Field<SettingTreeNode>(changed, "stnFTouchSL").Nodes.Cast<SettingTreeNode>().First(n => n.ValueName == "Timeout").Value = 300m;
+                            Child(Helpers.Field<SettingTreeNode>(changed, "stnFTouchSL"), "Timeout").Value = 300m;
                             Helpers.Call(changed, "mnuCancel_Click", null, EventArgs.Empty);
                         };
                         Application.Run(changed);
