@@ -285,11 +285,15 @@ namespace FTouchSL
         private void UpdateColorFromRGB()
         {
             colorBox1.Color = Color.FromArgb((int)nudR.Value, (int)nudG.Value, (int)nudB.Value);
-            // Only the hue area is moved from here; the HSL spinners and the lightness strip are
-            // not written.
+            // Writes the HSL spinners, the hue area and the lightness strip's base colour; they are
+            // unfocused, so their handlers do not call UpdateColorFromHSL back.
             HSL hsl = ImageUtils.RGBToHSL((double)nudR.Value, (double)nudG.Value, (double)nudB.Value);
-            // Saturation is scaled back to percent and rounded, e.g. 0.456 becomes 46.
-            colorHue1.SetBaseColor((int)System.Math.Round(hsl.H), (int)System.Math.Round(hsl.S * 100));
+            // Saturation and lightness are scaled back to percent and rounded, e.g. 0.456 becomes 46.
+            nudH.Value = (int)System.Math.Round(hsl.H);
+            nudS.Value = (int)System.Math.Round(hsl.S * 100);
+            nudV.Value = (int)System.Math.Round(hsl.L * 100);
+            colorLightness1.SetBaseColor((int)nudH.Value, (int)nudS.Value);
+            colorHue1.SetBaseColor((int)nudH.Value, (int)nudS.Value);
         }
 
         private void colorHue1_ValueChanged(object sender, System.EventArgs e)

@@ -17,6 +17,10 @@ namespace FTouchSL
       {
 	components.Dispose();
       }
+      if( disposing )
+      {
+	DisposeBitmaps();
+      }
       base.Dispose(disposing);
     }
 

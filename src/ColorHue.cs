@@ -33,8 +33,8 @@ namespace FTouchSL
      public ColorHue()
      {
        InitializeComponent();
-       backBuffer = new Bitmap(this.Width, this.Height);
-       colorHue = new Bitmap(this.Width - 10, this.Height - 10);
+       backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
+       colorHue = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
        hue = 0;
        saturation = 100;
        DrawColorHue();
@@ -81,8 +81,9 @@ namespace FTouchSL
 
      void ColorHue_Resize(object sender, EventArgs e)
      {
-       backBuffer = new Bitmap(this.Width, this.Height);
-       colorHue = new Bitmap(this.Width - 10, this.Height - 10);
+       DisposeBitmaps();
+       backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
+       colorHue = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
        DrawColorHue();
      }
 
@@ -125,7 +126,7 @@ namespace FTouchSL
 
 	 // the 10x10 rectangle starts at the picked point in field coordinates, and because the field
 	 // is drawn at offset 5 the circle is centred on that point.
-	 g.DrawEllipse(new Pen(Color.Black), new Rectangle
+	 g.DrawEllipse(Pens.Black, new Rectangle
 		       ((int) Math.Round(this.colorHue.Width * 
 					 this.hue / 360.0),
 			this.colorHue.Height -
@@ -135,6 +136,14 @@ namespace FTouchSL
        }
 
        e.Graphics.DrawImage(this.backBuffer, 0, 0);
+     }
+
+     void DisposeBitmaps()
+     {
+       if ( backBuffer != null ) {
+	 backBuffer.Dispose();
+	 colorHue.Dispose();
+       }
      }
 
      void OnValueChanged()

@@ -45,6 +45,7 @@ namespace FTouchSL
 				{
 					components.Dispose();
 				}
+				this.DisposeBitmaps();
 			}
 			base.Dispose( disposing );
 		}
@@ -79,8 +80,8 @@ namespace FTouchSL
 			//
 			InitializeComponent();
 
-            backBuffer = new Bitmap(this.Width, this.Height);
-            colorLightness = new Bitmap(this.Width - 10, this.Height - 10);
+            backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
+            colorLightness = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
             this.hue = 0;
             this.saturation = 100;
             this.lightness = 50;
@@ -151,16 +152,17 @@ namespace FTouchSL
 
         private void ColorLightness_Resize(object sender, EventArgs e)
         {
-            // Both bitmaps are recreated to match the new size, and the strip is redrawn into the
-            // fresh bitmap.
-            this.backBuffer = new Bitmap(this.Width, this.Height);
-            this.colorLightness = new Bitmap(this.Width - 10, this.Height - 10);
+            // Both bitmaps are recreated to match the new size, at least one pixel each, and the
+            // strip is redrawn into the fresh bitmap.
+            this.DisposeBitmaps();
+            this.backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
+            this.colorLightness = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
             this.DrawColorLightness();
         }
 
         private void ColorLightness_MouseDown(object sender, MouseEventArgs e)
         {
-            if (e.Y >= 5 && e.Y < this.Height)
+            if (e.Y >= 5 && e.Y < this.Height - 5)
             {
                 // Maps the tap position to a percentage with integer arithmetic: with a control
                 // 110 pixels high the strip is 100 high, so Y 55 gives 100 - 100 * 50 / 100 = 50
@@ -173,7 +175,7 @@ namespace FTouchSL
         private void ColorLightness_MouseMove(object sender, MouseEventArgs e)
         {
             // A touch screen reports moves only while touched, a mouse also while it hovers.
-            if (e.Button != MouseButtons.None && e.Y >= 5 && e.Y < this.Height)
+            if (e.Button != MouseButtons.None && e.Y >= 5 && e.Y < this.Height - 5)
             {
                 this.lightness = 100 - 100 * (e.Y - 5) / this.colorLightness.Height;
                 this.OnValueChanged();
@@ -210,16 +212,25 @@ namespace FTouchSL
                 points[0] = new Point(0, y - 5);
                 points[1] = new Point(5, y);
                 points[2] = new Point(0, y + 5);
-                g.FillPolygon(new SolidBrush(Color.Black), points);
+                g.FillPolygon(Brushes.Black, points);
 
                 points[0] = new Point(this.Width, y - 5);
                 points[1] = new Point(this.Width - 5, y);
                 points[2] = new Point(this.Width, y + 5);
-                g.FillPolygon(new SolidBrush(Color.Black), points);
+                g.FillPolygon(Brushes.Black, points);
             }
 
             // Draw the back buffer to the foreground
             e.Graphics.DrawImage(this.backBuffer, 0, 0);
+        }
+
+        private void DisposeBitmaps()
+        {
+            if (this.backBuffer != null)
+            {
+                this.backBuffer.Dispose();
+                this.colorLightness.Dispose();
+            }
         }
 
         private void OnValueChanged()

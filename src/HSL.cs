@@ -1,5 +1,6 @@
 /*
- * A colour as ImageUtils.RGBToHSL gives it: the hue in degrees and the saturation from 0 to 1.
+ * A colour as ImageUtils.RGBToHSL gives it: the hue in degrees, the saturation and the lightness
+ * from 0 to 1.
  */
 namespace FTouchSL
 {
@@ -17,5 +18,10 @@ namespace FTouchSL
         /// Saturation from 0 to 1.
         /// </summary>
         public double S;
+
+        /// <summary>
+        /// Lightness from 0 to 1.
+        /// </summary>
+        public double L;
     }
 }

@@ -41,5 +41,39 @@ namespace FTouchSL.Tests
                 Assert.Equal(0, (int)Helpers.Field<NumericUpDown>(dialog, "nudR").Value);
             }
         }
+
+        [Fact]
+        public void LightnessStripKeepsTheHueAndSaturationOfAnRgbColor()
+        {
+            using (ColorDialog dialog = new ColorDialog(Color.FromArgb(0x33, 0x66, 0xCC)))
+            {
+                // A tap on the 158-pixel strip at Y 116 picks lightness 100 - 100 * 111 / 148 = 25.
+                Helpers.Call(Helpers.Field<ColorLightness>(dialog, "colorLightness1"), "OnMouseDown",
+                    new MouseEventArgs(MouseButtons.Left, 1, 20, 116, 0));
+
+                Assert.Equal(25, (int)Helpers.Field<NumericUpDown>(dialog, "nudV").Value);
+                Assert.Equal(ImageUtils.ColorFromHSL(220, 0.6, 0.25).ToArgb(), dialog.Color.ToArgb());
+            }
+        }
+
+        [Fact]
+        public void HueAndLightnessControlsIgnoreTheirMarginsAndSmallSizes()
+        {
+            using (ColorLightness strip = new ColorLightness())
+            {
+                bool raised = false;
+                strip.ValueChanged += delegate { raised = true; };
+                Helpers.Call(strip, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 20, strip.Height - 2, 0));
+                Assert.Equal(50, strip.Lightness);
+                Assert.False(raised);
+
+                strip.Size = new Size(10, 10);
+            }
+            using (ColorHue hue = new ColorHue())
+            {
+                hue.Size = new Size(8, 8);
+                hue.Hue = 90;
+            }
+        }
     }
 }

@@ -302,8 +302,9 @@ namespace FTouchSL.Tests
             tree.SelectedNode = color;
             Assert.True(Helpers.WhenShown("ColorDialog", dialog =>
             {
-                Helpers.Field<NumericUpDown>(dialog, "nudB").Value = 0;
-                Helpers.Call(dialog, "UpdateColorFromRGB");
+                NumericUpDown blue = Helpers.Field<NumericUpDown>(dialog, "nudB");
+                blue.Focus();
+                blue.Value = 0;
                 Helpers.Field<MenuItem>(dialog, "mnuOK").PerformClick();
             }, () => Helpers.Call(settings, "btnSelectColor_Click", null, EventArgs.Empty)));
             Assert.Equal("Color: 64FF00", color.Text);
