@@ -332,7 +332,8 @@ namespace FTouchSL
 
 		public string ApplicationPath
 		{
-			get { return cboApplicationPath.Text; }
+			// a shortcut picked from the list shows its name until the list loses the focus.
+			get { return cboApplicationPath.SelectedIndex != -1 && cboApplicationPath.Text == cboApplicationPath.SelectedItem.ToString() ? shortcuts[cboApplicationPath.Text] : cboApplicationPath.Text; }
 			set { cboApplicationPath.Text = value; }
 		}
 
@@ -344,7 +345,8 @@ namespace FTouchSL
 
 		public int KeyCode
 		{
-			get { return Int32.Parse(cboKeyCode.Text); }
+			// a key picked from the list shows its name until the list loses the focus.
+			get { return cboKeyCode.SelectedIndex != -1 && cboKeyCode.Text == cboKeyCode.SelectedItem.ToString() ? Convert.ToInt32(cboKeyCode.SelectedItem) : Int32.Parse(cboKeyCode.Text); }
 			set { cboKeyCode.Text = value.ToString(); }
 		}
 
@@ -431,8 +433,11 @@ namespace FTouchSL
 						if (LoadPlugin(pluginPath))
 						{
 							PluginName(pluginName);
-							plugins.Add(pluginName.ToString(), pluginPath);
-							cboPlugin.Items.Add(pluginName.ToString());
+							if (!plugins.ContainsKey(pluginName.ToString()))
+							{
+								plugins.Add(pluginName.ToString(), pluginPath);
+								cboPlugin.Items.Add(pluginName.ToString());
+							}
 							UnloadPlugin();
 						}
 					}
@@ -515,6 +520,7 @@ namespace FTouchSL
 			CaptureKey captureKey = new CaptureKey();;
 			captureKey.ShowDialog();
 			cboKeyCode.Text = captureKey.KeyCode.ToString();
+			captureKey.Dispose();
 		}
 
 		private void cboKeyCode_LostFocus(object sender, System.EventArgs e)
@@ -525,7 +531,7 @@ namespace FTouchSL
 
 		private void cboPlugin_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (LoadPlugin(plugins[cboPlugin.Text]))
+			if (cboPlugin.SelectedIndex != -1 && LoadPlugin(plugins[cboPlugin.Text]))
 			{
 				pluginVersion = PluginVersion();
 				StringBuilder description = new StringBuilder(1024);

@@ -36,7 +36,9 @@ namespace FTouchSL
             this.Name = "DefineDimensions";
             this.Text = "Define dimensions";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            // Without a window manager Maximized does nothing here: cover the screen directly.
+            // Without a window manager Maximized does nothing here: cover the screen directly, with
+            // no border, so that the client area is the whole screen.
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Bounds = Screen.PrimaryScreen.Bounds;
 
@@ -154,10 +156,10 @@ namespace FTouchSL
                 ImageUtils.AlphaBlend(g, launchZone, 0, this.Height - launchZoneBottomHeight, this.Width, launchZoneBottomHeight, 128);
                 ImageUtils.AlphaBlend(g, launchZone, 0, launchZoneTopHeight, launchZoneLeftWidth, this.Height - launchZoneTopHeight - launchZoneBottomHeight, 128);
                 ImageUtils.AlphaBlend(g, launchZone, (this.Width - launchZoneRightWidth), launchZoneTopHeight, launchZoneRightWidth, this.Height - launchZoneTopHeight - launchZoneBottomHeight, 128);
-                g.DrawString(launchZoneTopHeight.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(0, 0, this.Width, launchZoneTopHeight), sf);
-                g.DrawString(launchZoneBottomHeight.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(0, this.Height - launchZoneBottomHeight, this.Width, launchZoneBottomHeight), sf);
-                g.DrawString(launchZoneLeftWidth.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(0, 0, launchZoneLeftWidth, this.Height), sf);
-                g.DrawString(launchZoneRightWidth.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(this.Width - launchZoneRightWidth, 0, launchZoneRightWidth, this.Height), sf);
+                g.DrawString(launchZoneTopHeight.ToString() + "px", font, Brushes.Black, new Rectangle(0, 0, this.Width, launchZoneTopHeight), sf);
+                g.DrawString(launchZoneBottomHeight.ToString() + "px", font, Brushes.Black, new Rectangle(0, this.Height - launchZoneBottomHeight, this.Width, launchZoneBottomHeight), sf);
+                g.DrawString(launchZoneLeftWidth.ToString() + "px", font, Brushes.Black, new Rectangle(0, 0, launchZoneLeftWidth, this.Height), sf);
+                g.DrawString(launchZoneRightWidth.ToString() + "px", font, Brushes.Black, new Rectangle(this.Width - launchZoneRightWidth, 0, launchZoneRightWidth, this.Height), sf);
             }
 
             if (activeCorner != null)
@@ -166,14 +168,17 @@ namespace FTouchSL
                 ImageUtils.AlphaBlend(g, activeCorner, this.Width - activeCornerWidth, 0, activeCornerWidth, activeCornerHeight, 128);
                 ImageUtils.AlphaBlend(g, activeCorner, 0, this.Height - activeCornerHeight, activeCornerWidth, activeCornerHeight, 128);
                 ImageUtils.AlphaBlend(g, activeCorner, this.Width - activeCornerWidth, this.Height - activeCornerHeight, activeCornerWidth, activeCornerHeight, 128);
-                g.DrawString(activeCornerWidth.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(0, activeCornerHeight, activeCornerWidth, 10), sf);
-                g.DrawString(activeCornerHeight.ToString() + "px", font, new SolidBrush(Color.Black), new Rectangle(activeCornerWidth, 0, 25, activeCornerHeight), sf);
+                g.DrawString(activeCornerWidth.ToString() + "px", font, Brushes.Black, new Rectangle(0, activeCornerHeight, activeCornerWidth, 10), sf);
+                g.DrawString(activeCornerHeight.ToString() + "px", font, Brushes.Black, new Rectangle(activeCornerWidth, 0, 25, activeCornerHeight), sf);
             }
 
-            g.DrawString(FTouchSL.Properties.Resources.LeftSoftKey, font, new SolidBrush(Color.Black), new Rectangle(0, 100, this.Width, 10), sf);
-            g.DrawString(FTouchSL.Properties.Resources.RightSoftKey, font, new SolidBrush(Color.Black), new Rectangle(0, 110, this.Width, 10), sf);
+            g.DrawString(FTouchSL.Properties.Resources.LeftSoftKey, font, Brushes.Black, new Rectangle(0, 100, this.Width, 10), sf);
+            g.DrawString(FTouchSL.Properties.Resources.RightSoftKey, font, Brushes.Black, new Rectangle(0, 110, this.Width, 10), sf);
 
             e.Graphics.DrawImage(screenBuffer, 0, 0);
+            sf.Dispose();
+            font.Dispose();
+            g.Dispose();
         }
 
         private void DefineDimensions_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -238,6 +243,7 @@ namespace FTouchSL
             g.Clear(Color.White);
             ImageUtils.AlphaBlend(g, screen, 0, 0, screen.Width, screen.Height, 64);
             screen.Dispose();
+            g.Dispose();
         }
 
         private void CalculateDimensions(int x, int y)

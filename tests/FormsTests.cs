@@ -24,6 +24,13 @@ namespace FTouchSL.Tests
                 keyCode.Text = "65";
                 Assert.Null(Helpers.AnswerMessageBox(ok.PerformClick));
                 Assert.Equal(DialogResult.OK, dialog.DialogResult);
+
+                // picked from the list, while the list keeps the focus: the text is the key's name.
+                keyCode.SelectedItem = Keys.B;
+                Assert.Null(Helpers.AnswerMessageBox(ok.PerformClick));
+                Assert.Equal((int)Keys.B, dialog.KeyCode);
+                keyCode.Text = "67";
+                Assert.Equal(67, dialog.KeyCode);
             }
         }
 

@@ -156,10 +156,12 @@ namespace FTouchSL.Tests
             {
                 Drag(form, MouseButtons.Left, new Point(3, 200), new Point(50, 200), new Point(70, 210));
                 Drag(form, MouseButtons.Left, new Point(100, 2), new Point(100, 55));
+                // 10 pixels above the bottom edge of what the form shows.
+                Drag(form, MouseButtons.Left, new Point(100, form.ClientSize.Height - 10));
                 Helpers.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 0));
                 Helpers.Call(form, "OnKeyUp", new KeyEventArgs(Keys.F1));
             }, () => Helpers.Call(settings, "btnDefineDimensions_Click", null, EventArgs.Empty)));
-            Assert.Equal(new[] { "Left width: 70 pixels", "Right width: 40 pixels", "Top height: 55 pixels", "Bottom height: 40 pixels" },
+            Assert.Equal(new[] { "Left width: 70 pixels", "Right width: 40 pixels", "Top height: 55 pixels", "Bottom height: 10 pixels" },
                 launchZone.Nodes.Cast<TreeNode>().Select(n => n.Text));
 
             SettingTreeNode corners = Select(Helpers.Field<SettingTreeNode>(settings, "stnActiveCorners"), null);
