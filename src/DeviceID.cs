@@ -54,9 +54,10 @@ namespace FTouchSL
             uint outDataSize = 4;
             byte[] deviceOutput = new Byte[outDataSize];
 
-            // Only the first four bytes of the output are used, and the return value is not
-            // checked.
-            GetDeviceUniqueID(this.applicationData, this.applicationDataSize, 1, deviceOutput, out outDataSize);
+            // Only the first four bytes of the output are used; where the call fails there is no
+            // identifier.
+            if (GetDeviceUniqueID(this.applicationData, this.applicationDataSize, 1, deviceOutput, out outDataSize) != 0)
+                return String.Empty;
 
             // The bytes are written in reverse order as uppercase two-digit hex, so bytes 12 34 56
             // 78 give "78563412".

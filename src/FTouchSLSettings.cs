@@ -715,11 +715,12 @@ namespace FTouchSL
         /// </summary>
         private void FTouchSLSettings_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawString(FTouchSL.Properties.Resources.FTouchSLSettings,
-                new Font("Tahoma", 8.0F, FontStyle.Bold), new SolidBrush(SystemColors.ActiveCaption),
-                8.0F, 5.0F);
+            using (Font font = new Font("Tahoma", 8.0F, FontStyle.Bold))
+                e.Graphics.DrawString(FTouchSL.Properties.Resources.FTouchSLSettings,
+                    font, SystemBrushes.ActiveCaption,
+                    8.0F, 5.0F);
             int y = (e.Graphics.DpiX == 192 ? 46 : 23);
-            e.Graphics.DrawLine(new Pen(SystemColors.WindowFrame), 0, y, this.Width, y);
+            e.Graphics.DrawLine(SystemPens.WindowFrame, 0, y, this.Width, y);
         }
 
         /// <summary>
@@ -844,18 +845,19 @@ namespace FTouchSL
             {
                 try
                 {
-                    StreamWriter sw = new StreamWriter(sfdExportSettings.FileName);
-
-                    System.Diagnostics.FileVersionInfo fileVersionInfo =  System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "FTouchSL.exe"));
-                    DeviceID deviceID = new DeviceID(@"FTouchFloSL");
+                    using (StreamWriter sw = new StreamWriter(sfdExportSettings.FileName))
+                    {
+                        System.Diagnostics.FileVersionInfo fileVersionInfo =  System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "FTouchSL.exe"));
+                        DeviceID deviceID = new DeviceID(@"FTouchFloSL");
                     
-                    sw.WriteLine("Install path: {0}", Microsoft.Win32.Registry.GetValue(keyGeneralConfig, "InstallPath", "\\Program Files\\FTouchSL"));
-                    sw.WriteLine("Product version: {0}.{1}.{2}.{3}", fileVersionInfo.ProductMajorPart, fileVersionInfo.ProductMinorPart, fileVersionInfo.ProductBuildPart, fileVersionInfo.ProductPrivatePart);
-                    sw.WriteLine("Device ID: {0}", deviceID.GetDeviceID());
+                        sw.WriteLine("Install path: {0}", Microsoft.Win32.Registry.GetValue(keyGeneralConfig, "InstallPath", "\\Program Files\\FTouchSL"));
+                        sw.WriteLine("Product version: {0}.{1}.{2}.{3}", fileVersionInfo.ProductMajorPart, fileVersionInfo.ProductMinorPart, fileVersionInfo.ProductBuildPart, fileVersionInfo.ProductPrivatePart);
+                        sw.WriteLine("Device ID: {0}", deviceID.GetDeviceID());
 
-                    ExportSettings(stnFTouchSL, sw);
+                        ExportSettings(stnFTouchSL, sw);
 
-                    sw.Close();
+                        sw.Close();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -879,21 +881,23 @@ namespace FTouchSL
             {
                 try
                 {
-                    StreamReader sr = new StreamReader(ofdImportSettings.FileName);
-                    string line;
-                    string[] fields;
-
-                    sr.ReadLine();
-                    sr.ReadLine();
-                    sr.ReadLine();
-
-                    while ((line = sr.ReadLine()) != null)
+                    using (StreamReader sr = new StreamReader(ofdImportSettings.FileName))
                     {
-                        fields = line.Split('\t');
-                        Microsoft.Win32.Registry.SetValue(fields[0], fields[1], fields[2], fields[3]=="SZ"?Microsoft.Win32.RegistryValueKind.String:Microsoft.Win32.RegistryValueKind.DWord);
-                    }
+                        string line;
+                        string[] fields;
 
-                    sr.Close();
+                        sr.ReadLine();
+                        sr.ReadLine();
+                        sr.ReadLine();
+
+                        while ((line = sr.ReadLine()) != null)
+                        {
+                            fields = line.Split('\t');
+                            Microsoft.Win32.Registry.SetValue(fields[0], fields[1], fields[2], fields[3]=="SZ"?Microsoft.Win32.RegistryValueKind.String:Microsoft.Win32.RegistryValueKind.DWord);
+                        }
+
+                        sr.Close();
+                    }
 
                     tvwSettings.Nodes.Clear();
 
@@ -1460,13 +1464,13 @@ namespace FTouchSL
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.DownLeftSlide)
             {
                 strValueName = "DownLeftSlideAction";
-                nActionId = 11;
+                nActionId = 20;
                 nCategory = 2;
             }
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.DownRightSlide)
             {
                 strValueName = "DownRightSlideAction";
-                nActionId = 11;
+                nActionId = 21;
                 nCategory = 2;
             }
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.UpSlide)
@@ -1478,13 +1482,13 @@ namespace FTouchSL
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.UpLeftSlide)
             {
                 strValueName = "UpLeftSlideAction";
-                nActionId = 12;
+                nActionId = 22;
                 nCategory = 2;
             }
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.UpRightSlide)
             {
                 strValueName = "UpRightSlideAction";
-                nActionId = 12;
+                nActionId = 23;
                 nCategory = 2;
             }
             else if (((MenuItem)sender).Text == FTouchSL.Properties.Resources.RightSlide)

@@ -144,10 +144,12 @@ namespace FTouchSL
 				if (filePath != null)
 				{
 					SHFileInfo info = new SHFileInfo();
-					SHGetFileInfo(filePath, 0, ref info, (uint)Marshal.SizeOf(info),
-						SHGFI_ICON | SHGFI_SMALLICON);
-					icon = (Icon)Icon.FromHandle(info.hIcon).Clone();
-					DestroyIcon(info.hIcon);
+					if (SHGetFileInfo(filePath, 0, ref info, (uint)Marshal.SizeOf(info),
+						SHGFI_ICON | SHGFI_SMALLICON) != IntPtr.Zero)
+					{
+						icon = (Icon)Icon.FromHandle(info.hIcon).Clone();
+						DestroyIcon(info.hIcon);
+					}
 				}
 				return icon; 
 			}
@@ -162,7 +164,7 @@ namespace FTouchSL
 		{
 			IntPtr handle = OpenProcess(0, false, id.ToInt32()); 
 			bool result = false;            
-      if (handle != INVALID_HANDLE_VALUE)
+      if (handle != IntPtr.Zero)
 			{
 				result = TerminateProcess(handle, 0);
 				CloseHandle(handle);
@@ -195,7 +197,6 @@ namespace FTouchSL
 			}
 
 			CloseToolhelp32Snapshot(handle);
-			CloseHandle(handle);
 
 			return (Process[])processes.ToArray(typeof(Process));
 		}
