@@ -33,11 +33,9 @@ namespace FTouchSL
      public ColorHue()
      {
        InitializeComponent();
-       backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
-       colorHue = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
+       ColorHue_Resize(this, EventArgs.Empty);
        hue = 0;
        saturation = 100;
-       DrawColorHue();
      }
 
      #endregion

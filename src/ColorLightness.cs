@@ -80,8 +80,7 @@ namespace FTouchSL
 			//
 			InitializeComponent();
 
-            backBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
-            colorLightness = new Bitmap(Math.Max(1, this.Width - 10), Math.Max(1, this.Height - 10));
+            this.ColorLightness_Resize(this, EventArgs.Empty);
             this.hue = 0;
             this.saturation = 100;
             this.lightness = 50;
