@@ -21,7 +21,7 @@ namespace FTouchSL
         private MainMenu mnuMain;
         private NumericUpDown nudH;
         private NumericUpDown nudS;
-        private NumericUpDown nudV;
+        private NumericUpDown nudL;
         private NumericUpDown nudB;
         private NumericUpDown nudG;
         private NumericUpDown nudR;
@@ -36,7 +36,7 @@ namespace FTouchSL
             this.mnuMain = new System.Windows.Forms.MainMenu();
             this.nudH = new System.Windows.Forms.NumericUpDown();
             this.nudS = new System.Windows.Forms.NumericUpDown();
-            this.nudV = new System.Windows.Forms.NumericUpDown();
+            this.nudL = new System.Windows.Forms.NumericUpDown();
             this.nudB = new System.Windows.Forms.NumericUpDown();
             this.nudG = new System.Windows.Forms.NumericUpDown();
             this.nudR = new System.Windows.Forms.NumericUpDown();
@@ -73,13 +73,13 @@ namespace FTouchSL
             this.nudS.TabIndex = 4;
             this.nudS.ValueChanged += new System.EventHandler(this.nudS_ValueChanged);
             // 
-            // nudV
+            // nudL
             // 
-            this.nudV.Location = new System.Drawing.Point(3, 239);
-            this.nudV.Name = "nudV";
-            this.nudV.Size = new System.Drawing.Size(60, 22);
-            this.nudV.TabIndex = 5;
-            this.nudV.ValueChanged += new System.EventHandler(this.nudV_ValueChanged);
+            this.nudL.Location = new System.Drawing.Point(3, 239);
+            this.nudL.Name = "nudL";
+            this.nudL.Size = new System.Drawing.Size(60, 22);
+            this.nudL.TabIndex = 5;
+            this.nudL.ValueChanged += new System.EventHandler(this.nudL_ValueChanged);
             // 
             // nudB
             // 
@@ -168,7 +168,7 @@ namespace FTouchSL
             this.Controls.Add(this.nudB);
             this.Controls.Add(this.nudG);
             this.Controls.Add(this.nudR);
-            this.Controls.Add(this.nudV);
+            this.Controls.Add(this.nudL);
             this.Controls.Add(this.nudS);
             this.Controls.Add(this.nudH);
             this.Menu = this.mnuMain;
@@ -236,9 +236,9 @@ namespace FTouchSL
             }
         }
 
-        private void nudV_ValueChanged(object sender, System.EventArgs e)
+        private void nudL_ValueChanged(object sender, System.EventArgs e)
         {
-            if (nudV.Focused)
+            if (nudL.Focused)
             {
                 UpdateColorFromHSL();
             }
@@ -273,7 +273,7 @@ namespace FTouchSL
             colorLightness1.SetBaseColor((int)nudH.Value, (int)nudS.Value);
             // The spinners hold saturation and lightness as 0 to 100 percent while ColorFromHSL
             // takes fractions, e.g. nudS 50 becomes 0.5; hue stays in degrees, up to 360.
-            colorBox1.Color = ImageUtils.ColorFromHSL((double)nudH.Value, (double)nudS.Value / 100, (double)nudV.Value / 100);
+            colorBox1.Color = ImageUtils.ColorFromHSL((double)nudH.Value, (double)nudS.Value / 100, (double)nudL.Value / 100);
 
             // Mirrors the result into the RGB spinners; they are unfocused, so their handlers do
             // not call UpdateColorFromRGB back.
@@ -291,7 +291,7 @@ namespace FTouchSL
             // Saturation and lightness are scaled back to percent and rounded, e.g. 0.456 becomes 46.
             nudH.Value = (int)System.Math.Round(hsl.H);
             nudS.Value = (int)System.Math.Round(hsl.S * 100);
-            nudV.Value = (int)System.Math.Round(hsl.L * 100);
+            nudL.Value = (int)System.Math.Round(hsl.L * 100);
             colorLightness1.SetBaseColor((int)nudH.Value, (int)nudS.Value);
             colorHue1.SetBaseColor((int)nudH.Value, (int)nudS.Value);
         }
@@ -313,7 +313,7 @@ namespace FTouchSL
 
         private void colorLightness1_ValueChanged(object sender, System.EventArgs e)
         {
-            nudV.Value = colorLightness1.Lightness;
+            nudL.Value = colorLightness1.Lightness;
 
             UpdateColorFromHSL();
         }

@@ -204,7 +204,7 @@ namespace FTouchSL
                 // This is the inverse of the touch mapping, measured up from the strip's bottom
                 // edge: lightness 50 at height 110 gives y = 110 - 5 - 50 = 55, the same row that
                 // a tap at Y 55 selects.
-                int y = this.Height - 5 - (int)Math.Round((double)this.colorLightness.Height * (double)this.lightness / 100);
+                int y = this.Height - 5 - (int)Math.Round((double)this.colorLightness.Height * this.lightness / 100);
 
                 // The left triangle's tip touches the strip's left edge at the margin; the right
                 // one mirrors it.

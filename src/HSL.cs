@@ -5,7 +5,7 @@
 namespace FTouchSL
 {
     /// <summary>
-    /// Hue and saturation of a colour.
+    /// Hue, saturation and lightness of a colour.
     /// </summary>
     public class HSL
     {

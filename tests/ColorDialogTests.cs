@@ -33,7 +33,7 @@ namespace FTouchSL.Tests
             {
                 Helpers.Field<NumericUpDown>(dialog, "nudH").Value = 240;
                 Helpers.Field<NumericUpDown>(dialog, "nudS").Value = 100;
-                Helpers.Field<NumericUpDown>(dialog, "nudV").Value = 25;
+                Helpers.Field<NumericUpDown>(dialog, "nudL").Value = 25;
                 Helpers.Call(dialog, "UpdateColorFromHSL");
 
                 Assert.Equal(Color.FromArgb(0, 0, 128).ToArgb(), dialog.Color.ToArgb());
@@ -51,7 +51,7 @@ namespace FTouchSL.Tests
                 Helpers.Call(Helpers.Field<ColorLightness>(dialog, "colorLightness1"), "OnMouseDown",
                     new MouseEventArgs(MouseButtons.Left, 1, 20, 116, 0));
 
-                Assert.Equal(25, (int)Helpers.Field<NumericUpDown>(dialog, "nudV").Value);
+                Assert.Equal(25, (int)Helpers.Field<NumericUpDown>(dialog, "nudL").Value);
                 Assert.Equal(ImageUtils.ColorFromHSL(220, 0.6, 0.25).ToArgb(), dialog.Color.ToArgb());
             }
         }
