@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace FTouchSL
 {
     /// <summary>
-    /// Summary description for Settings_FTouchSL
+    /// The settings window of FTouchSL.
     /// </summary>
     public class FTouchSLSettings : Form
     {
@@ -749,7 +749,7 @@ namespace FTouchSL
                     MessageBoxIcon.Exclamation,
                     MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                 {
-                    stnDisableNativeScrolling.Value = (int)0;
+                    stnDisableNativeScrolling.Value = 0;
                 }
             }
 
@@ -1357,10 +1357,10 @@ namespace FTouchSL
                 switch (node.ValueName)
                 {
                     case "UpDownAction":
-                        MenuItem mnuDownUp = new MenuItem();
-                        mnuDownUp.Text = FTouchSL.Properties.Resources.DownSlide;
-                        mnuDownUp.Click += new EventHandler(mnuDeleteAction_Click);
-                        mnuGestures.MenuItems.Add(mnuDownUp);
+                        MenuItem mnuDownSlide = new MenuItem();
+                        mnuDownSlide.Text = FTouchSL.Properties.Resources.DownSlide;
+                        mnuDownSlide.Click += new EventHandler(mnuDeleteAction_Click);
+                        mnuGestures.MenuItems.Add(mnuDownSlide);
                         break;
                     case "DownLeftSlideAction":
                         MenuItem mnuDownLeftSlide = new MenuItem();
@@ -1375,10 +1375,10 @@ namespace FTouchSL
                         mnuGestures.MenuItems.Add(mnuDownRightSlide);
                         break;
                     case "DownUpAction":
-                        MenuItem mnuUpDown = new MenuItem();
-                        mnuUpDown.Text = FTouchSL.Properties.Resources.UpSlide;
-                        mnuUpDown.Click += new EventHandler(mnuDeleteAction_Click);
-                        mnuGestures.MenuItems.Add(mnuUpDown);
+                        MenuItem mnuUpSlide = new MenuItem();
+                        mnuUpSlide.Text = FTouchSL.Properties.Resources.UpSlide;
+                        mnuUpSlide.Click += new EventHandler(mnuDeleteAction_Click);
+                        mnuGestures.MenuItems.Add(mnuUpSlide);
                         break;
                     case "UpLeftSlideAction":
                         MenuItem mnuUpLeftSlide = new MenuItem();
@@ -1547,7 +1547,7 @@ namespace FTouchSL
         }
 
         /// <summary>
-        /// Deletes the action of the gesture or active cornes corresponding to the
+        /// Deletes the action of the gesture or active corner corresponding to the
         /// menu item selected.
         /// </summary>
         private void mnuDeleteAction_Click(object sender, EventArgs e)
@@ -1820,7 +1820,7 @@ namespace FTouchSL
             SettingTreeNode stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.DownSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "UpDownAction",
                 11,
@@ -1831,7 +1831,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.DownLeftSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "DownLeftSlideAction",
                 20,
@@ -1842,7 +1842,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.DownRightSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "DownRightSlideAction",
                 21,
@@ -1853,7 +1853,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.UpSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "DownUpAction",
                 12,
@@ -1864,7 +1864,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.UpLeftSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "UpLeftSlideAction",
                 22,
@@ -1875,7 +1875,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.UpRightSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "UpRightSlideAction",
                 23,
@@ -1886,7 +1886,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.RightSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "LeftRightAction",
                 13,
@@ -1897,7 +1897,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.LeftSlide,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "RightLeftAction",
                 14,
@@ -1960,7 +1960,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.TopLeft,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "TopLeftAction",
                 16,
@@ -1971,7 +1971,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.TopRight,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "TopRightAction",
                 17,
@@ -1982,7 +1982,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.BottomLeft,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "BottomLeftAction",
                 18,
@@ -1993,7 +1993,7 @@ namespace FTouchSL
             stnAction = new SettingTreeNode(
                 FTouchSL.Properties.Resources.BottomRight,
                 ValueType.Action,
-                (int)0,
+                0,
                 keyGeneralConfig,
                 "BottomRightAction",
                 19,
@@ -2019,35 +2019,35 @@ namespace FTouchSL
             {
                 foreach (string subKeyName in key.GetSubKeyNames())
                 {
-                    SettingTreeNode tnDisableScrolling = new SettingTreeNode(FTouchSL.Properties.Resources.Scrolling,
+                    SettingTreeNode stnExcScrolling = new SettingTreeNode(FTouchSL.Properties.Resources.Scrolling,
                         ValueType.Boolean,
                         stnScrolling.Value,
                         keyAppConfig + "\\" + subKeyName,
                         "DisableScrolling",
                         0,
                         1);
-                    tnDisableScrolling.TrueValue = FTouchSL.Properties.Resources.Disabled;
-                    tnDisableScrolling.FalseValue = FTouchSL.Properties.Resources.Enabled;
+                    stnExcScrolling.TrueValue = FTouchSL.Properties.Resources.Disabled;
+                    stnExcScrolling.FalseValue = FTouchSL.Properties.Resources.Enabled;
 
-                    SettingTreeNode gstGestures = new SettingTreeNode(FTouchSL.Properties.Resources.Gestures,
+                    SettingTreeNode stnExcGestures = new SettingTreeNode(FTouchSL.Properties.Resources.Gestures,
                         ValueType.Boolean,
                         stnGestures.Value,
                         keyAppConfig + "\\" + subKeyName,
                         "DisableLauncher",
                         0,
                         1);
-                    gstGestures.TrueValue = FTouchSL.Properties.Resources.Disabled;
-                    gstGestures.FalseValue = FTouchSL.Properties.Resources.Enabled;
+                    stnExcGestures.TrueValue = FTouchSL.Properties.Resources.Disabled;
+                    stnExcGestures.FalseValue = FTouchSL.Properties.Resources.Enabled;
 
-                    SettingTreeNode gstActiveCorners = new SettingTreeNode(FTouchSL.Properties.Resources.ActiveCorners,
+                    SettingTreeNode stnExcActiveCorners = new SettingTreeNode(FTouchSL.Properties.Resources.ActiveCorners,
                         ValueType.Boolean,
                         stnActiveCorners.Value,
                         keyAppConfig + "\\" + subKeyName,
                         "DisableActiveCorners",
                         0,
                         1);
-                    gstActiveCorners.TrueValue = FTouchSL.Properties.Resources.Disabled;
-                    gstActiveCorners.FalseValue = FTouchSL.Properties.Resources.Enabled;
+                    stnExcActiveCorners.TrueValue = FTouchSL.Properties.Resources.Disabled;
+                    stnExcActiveCorners.FalseValue = FTouchSL.Properties.Resources.Enabled;
 
 
                      Microsoft.Win32.RegistryKey subKey = key.OpenSubKey(subKeyName);
@@ -2058,7 +2058,7 @@ namespace FTouchSL
                             switch (valueName)
                             {
                                 case "UpDownAction":
-                                    SettingTreeNode stnDownUpGstAct = new SettingTreeNode(
+                                    SettingTreeNode stnDownSlideGstAct = new SettingTreeNode(
                                         FTouchSL.Properties.Resources.DownSlide,
                                         ValueType.Action,
                                         0,
@@ -2066,8 +2066,8 @@ namespace FTouchSL
                                         "UpDownAction",
                                         11,
                                         11);
-                                    ReadAction(stnDownUpGstAct);
-                                    gstGestures.Nodes.Add(stnDownUpGstAct);
+                                    ReadAction(stnDownSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnDownSlideGstAct);
                                     break;
 
                                 case "DownLeftSlideAction":
@@ -2080,7 +2080,7 @@ namespace FTouchSL
                                         20,
                                         20);
                                     ReadAction(stnDownLeftSlideGstAct);
-                                    gstGestures.Nodes.Add(stnDownLeftSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnDownLeftSlideGstAct);
                                     break;
 
                                 case "DownRightSlideAction":
@@ -2093,12 +2093,12 @@ namespace FTouchSL
                                         21,
                                         21);
                                     ReadAction(stnDownRightSlideGstAct);
-                                    gstGestures.Nodes.Add(stnDownRightSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnDownRightSlideGstAct);
                                     break;
 
 
                                 case "DownUpAction":
-                                    SettingTreeNode stnUpDownGstAct = new SettingTreeNode(
+                                    SettingTreeNode stnUpSlideGstAct = new SettingTreeNode(
                                         FTouchSL.Properties.Resources.UpSlide,
                                         ValueType.Action,
                                         0,
@@ -2106,8 +2106,8 @@ namespace FTouchSL
                                         "DownUpAction",
                                         12,
                                         12);
-                                    ReadAction(stnUpDownGstAct);
-                                    gstGestures.Nodes.Add(stnUpDownGstAct);
+                                    ReadAction(stnUpSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnUpSlideGstAct);
                                     break;
 
                                 case "UpLeftSlideAction":
@@ -2120,7 +2120,7 @@ namespace FTouchSL
                                         22,
                                         22);
                                     ReadAction(stnUpLeftSlideGstAct);
-                                    gstGestures.Nodes.Add(stnUpLeftSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnUpLeftSlideGstAct);
                                     break;
 
                                 case "UpRightSlideAction":
@@ -2133,11 +2133,11 @@ namespace FTouchSL
                                         23,
                                         23);
                                     ReadAction(stnUpRightSlideGstAct);
-                                    gstGestures.Nodes.Add(stnUpRightSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnUpRightSlideGstAct);
                                     break;
 
                                 case "LeftRightAction":
-                                    SettingTreeNode stnRightLeftGstAct = new SettingTreeNode(
+                                    SettingTreeNode stnRightSlideGstAct = new SettingTreeNode(
                                         FTouchSL.Properties.Resources.RightSlide,
                                         ValueType.Action,
                                         0,
@@ -2145,12 +2145,12 @@ namespace FTouchSL
                                         "LeftRightAction",
                                         13,
                                         13);
-                                    ReadAction(stnRightLeftGstAct);
-                                    gstGestures.Nodes.Add(stnRightLeftGstAct);
+                                    ReadAction(stnRightSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnRightSlideGstAct);
                                     break;
 
                                 case "RightLeftAction":
-                                    SettingTreeNode stnLeftRightGstAct = new SettingTreeNode(
+                                    SettingTreeNode stnLeftSlideGstAct = new SettingTreeNode(
                                         FTouchSL.Properties.Resources.LeftSlide,
                                         ValueType.Action,
                                         0,
@@ -2158,8 +2158,8 @@ namespace FTouchSL
                                         "RightLeftAction",
                                         14,
                                         14);
-                                    ReadAction(stnLeftRightGstAct);
-                                    gstGestures.Nodes.Add(stnLeftRightGstAct);
+                                    ReadAction(stnLeftSlideGstAct);
+                                    stnExcGestures.Nodes.Add(stnLeftSlideGstAct);
                                     break;
 
                                 case "TopLeftAction":
@@ -2172,7 +2172,7 @@ namespace FTouchSL
                                         16,
                                         16);
                                     ReadAction(stnTopLeftCornerAct);
-                                    gstActiveCorners.Nodes.Add(stnTopLeftCornerAct);
+                                    stnExcActiveCorners.Nodes.Add(stnTopLeftCornerAct);
                                     break;
 
                                 case "TopRightAction":
@@ -2185,7 +2185,7 @@ namespace FTouchSL
                                         17,
                                         17);
                                     ReadAction(stnTopRightCornerAct);
-                                    gstActiveCorners.Nodes.Add(stnTopRightCornerAct);
+                                    stnExcActiveCorners.Nodes.Add(stnTopRightCornerAct);
                                     break;
 
                                 case "BottomLeftAction":
@@ -2197,7 +2197,7 @@ namespace FTouchSL
                                         18,
                                         18);
                                     ReadAction(stnBottomLeftCornerAct);
-                                    gstActiveCorners.Nodes.Add(stnBottomLeftCornerAct);
+                                    stnExcActiveCorners.Nodes.Add(stnBottomLeftCornerAct);
                                     break;
 
                                 case "BottomRightAction":
@@ -2209,7 +2209,7 @@ namespace FTouchSL
                                         19,
                                         19);
                                     ReadAction(stnBottomRightCornerAct);
-                                    gstActiveCorners.Nodes.Add(stnBottomRightCornerAct);
+                                    stnExcActiveCorners.Nodes.Add(stnBottomRightCornerAct);
                                     break;
                             }
                         }
@@ -2218,29 +2218,29 @@ namespace FTouchSL
                     }
 
 
-                    SettingTreeNode stnException = new SettingTreeNode(subKeyName,
+                    SettingTreeNode stnApplication = new SettingTreeNode(subKeyName,
                         ValueType.Application,
-                        System.Convert.ToBoolean(tnDisableScrolling.Value) &&
-                        System.Convert.ToBoolean(gstGestures.Value) &&
-                        System.Convert.ToBoolean(gstActiveCorners.Value),
+                        System.Convert.ToBoolean(stnExcScrolling.Value) &&
+                        System.Convert.ToBoolean(stnExcGestures.Value) &&
+                        System.Convert.ToBoolean(stnExcActiveCorners.Value),
                         null,
                         null,
                         8,
                         9);
 
-                    stnException.Nodes.Add(new SettingTreeNode(FTouchSL.Properties.Resources.VisualNotification,
+                    stnApplication.Nodes.Add(new SettingTreeNode(FTouchSL.Properties.Resources.VisualNotification,
                         ValueType.Boolean,
-                        (int)0,
+                        0,
                         keyAppConfig + "\\" + subKeyName,
                         "EnableVisualNotification",
                         1,
                         0));
 
-                    stnException.Nodes.Add(tnDisableScrolling);
-                    stnException.Nodes.Add(gstGestures);
-                    stnException.Nodes.Add(gstActiveCorners);
+                    stnApplication.Nodes.Add(stnExcScrolling);
+                    stnApplication.Nodes.Add(stnExcGestures);
+                    stnApplication.Nodes.Add(stnExcActiveCorners);
 
-                    stnExceptions.Nodes.Add(stnException);
+                    stnExceptions.Nodes.Add(stnApplication);
                 }
 
                 key.Close();
@@ -2390,7 +2390,7 @@ namespace FTouchSL
                     break;
 
                 case ValueType.Action:
-                    // Display the appropriate control that the user can is to edit the action properties.
+                    // Shows the button that opens the editor of the action.
                     pnlAction.Show();
 
                     break;
@@ -2555,7 +2555,7 @@ namespace FTouchSL
                 8,
                 9);
 
-            SettingTreeNode stnException = new SettingTreeNode(
+            SettingTreeNode stnExcScrolling = new SettingTreeNode(
                 FTouchSL.Properties.Resources.Scrolling,
                 ValueType.Boolean,
                 1,
@@ -2563,8 +2563,8 @@ namespace FTouchSL
                 "DisableScrolling",
                 0,
                 1);
-            stnException.TrueValue = FTouchSL.Properties.Resources.Disabled;
-            stnException.FalseValue = FTouchSL.Properties.Resources.Enabled;
+            stnExcScrolling.TrueValue = FTouchSL.Properties.Resources.Disabled;
+            stnExcScrolling.FalseValue = FTouchSL.Properties.Resources.Enabled;
 
             SettingTreeNode stnExcGestures = new SettingTreeNode(
                 FTouchSL.Properties.Resources.Gestures,
@@ -2596,7 +2596,7 @@ namespace FTouchSL
                 "EnableVisualNotification",
                 1,
                 0));
-            stnApplication.Nodes.Add(stnException);
+            stnApplication.Nodes.Add(stnExcScrolling);
             stnApplication.Nodes.Add(stnExcGestures);
             stnApplication.Nodes.Add(stnExcActiveCorners);
 
