@@ -21,7 +21,7 @@ namespace FTouchSL
 		const Int32 ERROR_ALREADY_EXISTS = 183;
 		const Int32 WAIT_TIMEOUT = 258;
 
-		#region Windows Constant
+		#region P/Invoke Calls
 
 		[DllImport("coredll.dll", EntryPoint="CreateEvent", CharSet=CharSet.Auto, SetLastError=true)]
 		static extern IntPtr CreateEvent(IntPtr lpEventAttributes,

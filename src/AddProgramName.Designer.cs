@@ -34,7 +34,7 @@ namespace FTouchSL
       this.lblProgramName = new System.Windows.Forms.Label();
       this.txtProgramName = new System.Windows.Forms.TextBox();
       this.lvwActivePrograms = new System.Windows.Forms.ListView();
-      this.colWindowTitle = new System.Windows.Forms.ColumnHeader();
+      this.colProgramName = new System.Windows.Forms.ColumnHeader();
       this.ilsActivePrograms = new System.Windows.Forms.ImageList();
       this.mnuMain = new System.Windows.Forms.MainMenu();
       this.mnuAdd = new System.Windows.Forms.MenuItem();
@@ -63,7 +63,7 @@ namespace FTouchSL
       this.lvwActivePrograms.Activation = System.Windows.Forms.ItemActivation.TwoClick;
       resources.ApplyResources(this.lvwActivePrograms, "lvwActivePrograms");
       this.lvwActivePrograms.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.colWindowTitle});
+            this.colProgramName});
       this.lvwActivePrograms.FullRowSelect = true;
       this.lvwActivePrograms.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
       this.lvwActivePrograms.Name = "lvwActivePrograms";
@@ -72,9 +72,9 @@ namespace FTouchSL
       this.lvwActivePrograms.ItemActivate += new System.EventHandler(this.lvwActivePrograms_ItemActivate);
       this.lvwActivePrograms.SelectedIndexChanged += new System.EventHandler(this.lvwActivePrograms_SelectedIndexChanged);
       // 
-      // colWindowTitle
+      // colProgramName
       // 
-      resources.ApplyResources(this.colWindowTitle, "colWindowTitle");
+      resources.ApplyResources(this.colProgramName, "colProgramName");
       // 
       // ilsActivePrograms
       // 
@@ -124,7 +124,7 @@ namespace FTouchSL
     private System.Windows.Forms.Label lblProgramName;
     private System.Windows.Forms.TextBox txtProgramName;
     private System.Windows.Forms.ListView lvwActivePrograms;
-    private System.Windows.Forms.ColumnHeader colWindowTitle;
+    private System.Windows.Forms.ColumnHeader colProgramName;
     private System.Windows.Forms.ImageList ilsActivePrograms;
     private System.Windows.Forms.MainMenu mnuMain;
     private System.Windows.Forms.MenuItem mnuAdd;

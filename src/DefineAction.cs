@@ -415,12 +415,8 @@ namespace FTouchSL
 				case 2:
 					pnlSendKey.Show();
 					cboKeyCode.Items.Clear();
-					Type t;
-					FieldInfo[] fi;
-					t = typeof(Keys);
-					fi = t.GetFields(BindingFlags.Static | BindingFlags.Public);
-					foreach (FieldInfo field in fi)
-						cboKeyCode.Items.Add(field.GetValue(Keys.None));
+					foreach (FieldInfo field in typeof(Keys).GetFields(BindingFlags.Static | BindingFlags.Public))
+						cboKeyCode.Items.Add(field.GetValue(null));
 					cboKeyCode.Focus();
 					break;
 				case 3:
@@ -504,7 +500,7 @@ namespace FTouchSL
 
 		private void btnSelectApplication_Click(object sender, System.EventArgs e)
 		{
-			FileBrowser fileBrowser = new FileBrowser("*.*");;
+			FileBrowser fileBrowser = new FileBrowser("*.*");
 			if (fileBrowser.ShowDialog() == DialogResult.OK)
 				cboApplicationPath.Text = fileBrowser.FilePath;
 		}
@@ -517,7 +513,7 @@ namespace FTouchSL
 
 		private void btnSelectKeyCode_Click(object sender, System.EventArgs e)
 		{
-			CaptureKey captureKey = new CaptureKey();;
+			CaptureKey captureKey = new CaptureKey();
 			captureKey.ShowDialog();
 			cboKeyCode.Text = captureKey.KeyCode.ToString();
 			captureKey.Dispose();

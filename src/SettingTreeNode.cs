@@ -88,9 +88,8 @@ namespace FTouchSL
 	case ValueType.Boolean:
 	  // Convert.ToBoolean treats any non-zero DWORD as true; the caption stays the bare
 	  // description and only the icon shows the state.
-	  int imageIndex = (Convert.ToBoolean(value) ? trueImageIndex :
-			    falseImageIndex);
-	  this.ImageIndex = this.SelectedImageIndex = imageIndex;
+	  this.ImageIndex = this.SelectedImageIndex =
+	    (Convert.ToBoolean(value) ? trueImageIndex : falseImageIndex);
 	  this.Text = description;
 	  break;
 	case ValueType.Delay:
@@ -184,8 +183,7 @@ namespace FTouchSL
 	}
 	case ValueType.Application: {
 	  // true means excluded, shown with the true image and an Excluded suffix.
-	  bool boolValue = Convert.ToBoolean(value);
-	  if ( boolValue ) {
+	  if ( Convert.ToBoolean(value) ) {
 	    this.ImageIndex = this.SelectedImageIndex = trueImageIndex;
 	    this.Text = description + " (" + Resources.Excluded + ")";
 	  } else {
