@@ -32,8 +32,8 @@ namespace FTouchSL
 
      public ColorHue()
      {
+       // the size that InitializeComponent sets raises Resize, whose handler makes the bitmaps.
        InitializeComponent();
-       ColorHue_Resize(this, EventArgs.Empty);
        hue = 0;
        saturation = 100;
      }

@@ -80,7 +80,7 @@ namespace FTouchSL
 			//
 			InitializeComponent();
 
-            this.ColorLightness_Resize(this, EventArgs.Empty);
+            // The size set there has raised Resize, whose handler made the bitmaps.
             this.hue = 0;
             this.saturation = 100;
             this.lightness = 50;
