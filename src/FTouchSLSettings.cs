@@ -855,8 +855,6 @@ namespace FTouchSL
                         sw.WriteLine("Device ID: {0}", deviceID.GetDeviceID());
 
                         ExportSettings(stnFTouchSL, sw);
-
-                        sw.Close();
                     }
                 }
                 catch (Exception ex)
@@ -895,8 +893,6 @@ namespace FTouchSL
                             fields = line.Split('\t');
                             Microsoft.Win32.Registry.SetValue(fields[0], fields[1], fields[2], fields[3]=="SZ"?Microsoft.Win32.RegistryValueKind.String:Microsoft.Win32.RegistryValueKind.DWord);
                         }
-
-                        sr.Close();
                     }
 
                     tvwSettings.Nodes.Clear();
